@@ -9,7 +9,6 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpInterfaces {
   /// </summary>
   [ComImport()]
   [Guid("36A0E90B-96BA-4F38-B32B-83AFAB4DE75E")]
-  [TypeIdentifier()]
   public interface IHelpSystemClient {
     
     [MethodImpl(MethodImplOptions.InternalCall)]

@@ -300,10 +300,10 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
                             Win32.SetWindowPos(
                                 mPluginViewerBase.Handle,
                                 IntPtr.Zero,
-                                (mPluginViewerBase != null) ? mPluginViewerBase.Left : left,
-                                (mPluginViewerBase != null) ? mPluginViewerBase.Top : top,
-                                (mPluginViewerBase != null) ? mPluginViewerBase.Width : width,
-                                (mPluginViewerBase != null) ? mPluginViewerBase.Height : height,
+                                left,
+                                top,
+                                width,
+                                height,
                                 84u);
                         }
                         break;
@@ -673,8 +673,7 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
                 return (bool)Invoke(isVisibleOrMinimized);
             }
 
-            // This returns true only when visible and not minimized, despite the method name.
-            return (mPluginViewerBase.WindowState != FormWindowState.Minimized && mPluginViewerBase.Visible);
+            return (mPluginViewerBase.WindowState == FormWindowState.Minimized || mPluginViewerBase.Visible);
         }
 
         public void SetOwnerWindow(IntPtr hwndOwner)
