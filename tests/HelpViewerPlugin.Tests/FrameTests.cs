@@ -36,8 +36,8 @@ namespace Intuit.Jalrato.Map.HelpSystem.Tests
                 frame.Show();
                 frame.HelpSystemClient = client;
 
-                frame.Bounds = new Rectangle(30, 40, 520, 420);
-                Assert.Contains("moved 30,40,520,420 FrameWindowState_Normal False", client.Calls);
+                frame.Location = new Point(30, 40);
+                Assert.Contains("moved 30,40,500,400 FrameWindowState_Normal False", client.Calls);
 
                 client.Calls.Clear();
                 frame.DisableClientNotification = true;
