@@ -42,11 +42,6 @@ namespace HelpViewerHost
         static void RunViewer()
         {
             Viewer viewer = new Viewer();
-            while (!viewer.IsHandleCreated)
-            {
-                Thread.Sleep(50);
-            }
-
             ConsoleClient client = new ConsoleClient();
             viewer.SetClient(client, IntPtr.Zero);
             viewer.SetFrameStyle();

@@ -57,13 +57,15 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
         private IntPtr mClientsTopWindow = IntPtr.Zero;
         private string mTrackSelfHelpV1State = string.Empty;
         private IContainer components = null;
+        private ManualResetEvent mLoaded = new ManualResetEvent(false);
 
         public Viewer()
         {
             InitializeComponent();
-            // The constructor returns while the form is still starting on its own thread. Early
-            // calls are queued through BeginInvoke once the handle exists.
+            // The constructor waits until the form has loaded on its own thread. Before that
+            // InvokeRequired is false, and calls would run on the caller's thread.
             StartThread();
+            mLoaded.WaitOne();
         }
 
         private void ThreadProc()
@@ -692,8 +694,11 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
 
             // Cross thread call - we aren't passing an HWND because we may not have the pointer
             //   and because it is cross thread (ViewerFrame must access the Win32 call).
-            mPluginViewerBase.ClientsOwnerWindow = hwndOwner;
-            mPluginViewerBase.BringToTop(false);
+            if (mPluginViewerBase != null)
+            {
+                mPluginViewerBase.ClientsOwnerWindow = hwndOwner;
+                mPluginViewerBase.BringToTop(false);
+            }
         }
 
         string GetQBProductData(string hapId)
@@ -831,8 +836,10 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
                 return;
             }
 
-            // The frame must already exist; there is no null check here.
-            mPluginViewerBase.Close();
+            if (mPluginViewerBase != null)
+            {
+                mPluginViewerBase.Close();
+            }
         }
 
         public void Shutdown()
@@ -851,6 +858,9 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
             {
                 mPluginViewerBase.Dispose();
                 mPluginViewerBase = null;
+                // The next SetPanelLayout rebuilds the panel and control in the new frame.
+                mainDockPanel = null;
+                browserControl = null;
             }
         }
         private void PluginViewer_Load(object sender, EventArgs e)
@@ -861,6 +871,7 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
             // The host form only owns the message loop and is never shown to the user.
             this.Visible = false;
             this.ShowInTaskbar = false;
+            mLoaded.Set();
         }
         #region Windows Form Designer generated code
         /// <summary> 
