@@ -449,12 +449,12 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
 
                             mainDockPanel = new DockPanel();
 
-                            string hasOwnerWindow = ValueRetriever.GetInstance().GetStringValue("SelfHelpV1State");
+                            string selfHelpV1State = ValueRetriever.GetInstance().GetStringValue("SelfHelpV1State");
 
                             // Only the exact value "1" selects the native-shell helper; any other
                             // value, missing or empty, selects the V2 helper. The chosen state
                             // string is prefixed to every tracking event afterward.
-                            if (!string.IsNullOrEmpty(hasOwnerWindow) && hasOwnerWindow.Equals("1"))
+                            if (!string.IsNullOrEmpty(selfHelpV1State) && selfHelpV1State.Equals("1"))
                             {
                                 this.mTrackSelfHelpV1State = "SelfHelpV1State=\"1\"";
                                 HelpTracking.TrackingInstance.DoTracking("IHApplicationLaunchedEvent", this.mTrackSelfHelpV1State + " PanelType=\"HelpViewerPlugin\"");
