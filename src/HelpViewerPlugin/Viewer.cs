@@ -32,7 +32,7 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
         private delegate void ReleaseClientDelegate();
         private delegate void SelectTopicDelegate(string hapid);
 
-        private delegate void SendHapIdDelegate(string tab);
+        private delegate void SendHapIdDelegate(string hapId);
         private delegate void SetClientDelegate(IHelpSystemClient client, IntPtr hwndClientTop);
         private delegate bool SetFrameStyleDelegate();
         private delegate void SetOwnerWindowDelegate(IntPtr hwndOwner);
