@@ -350,8 +350,8 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
                 
 
                 double widthPercent = 25;
-                double leftPercent = 80.5;
-                double topPercent = 10.5;
+                double heightPercent = 80.5;
+                double xLimitOffsetPercent = 10.5;
                 double minLeftPercent = 60.0;
 
                 // The frame size comes from the primary screen only. On 1920x1080 the width is
@@ -359,7 +359,7 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
                 int heightVal = Screen.PrimaryScreen.Bounds.Height;
                 int widthVal = Screen.PrimaryScreen.Bounds.Width;
                 int width = Convert.ToInt32(widthVal * (widthPercent / 100.0));
-                int height = Convert.ToInt32(heightVal * (leftPercent / 100.0));
+                int height = Convert.ToInt32(heightVal * (heightPercent / 100.0));
 
                 // Below 485 pixels the width is floored. On screens narrower than 1280 it becomes
                 // 435, and the panel starts further left, at 55% instead of 60%.
@@ -385,7 +385,7 @@ namespace Intuit.Jalrato.Map.HelpSystem.HelpViewerPlugin
                 // a height of 1080 the top is 97.
                 int left = Convert.ToInt32(widthVal * (minLeftPercent / 100.0));
                 int top = Convert.ToInt32(heightVal * 0.09);
-                int xLimitOffset = Convert.ToInt32(heightVal * (topPercent / 100.0));
+                int xLimitOffset = Convert.ToInt32(heightVal * (xLimitOffsetPercent / 100.0));
 
                 mPluginViewerBase.Left = left;
                 mPluginViewerBase.Top = top;// initial coordinates set
